@@ -75,7 +75,7 @@ internal class LoadSpecificationScript : SpecificationScriptBase
 
     protected override void ReadLoadSpecificationBank(NetworkNode node)
     {
-        // Reads 6 bytes from offset 4; SetData then uses bytes 0, 1 and 5 of the returned data.
+        // Reads 6 bytes from offset 4; SetData then uses bytes 0, 1 and 2 of the returned data.
         ReadMemoryBank(FEATURE_MB, 6, LOAD_SPECIFICATION_START, SetData, node);
     }
 
@@ -83,8 +83,8 @@ internal class LoadSpecificationScript : SpecificationScriptBase
     {
         // The bank is unlocked before the write and locked again after it, in that order.
         UnlockMemoryBank(FEATURE_MB, node);
-        // Passes the 3-byte buffer built by WriteConfiguration with the same 6 used on read.
-        WriteMemoryBank(FEATURE_MB, 6, data, node);
+        // Writes the 3-byte buffer built by WriteConfiguration at the offset the read starts from.
+        WriteMemoryBank(FEATURE_MB, LOAD_SPECIFICATION_START, data, node);
         LockMemoryBank(FEATURE_MB, node);
     }
 
@@ -96,7 +96,7 @@ internal class LoadSpecificationScript : SpecificationScriptBase
     {
         /// Convert low uint byte and high uint byte into full word ///
         FeatureData[FeatureSet.SrBridgeLoadSpecification.PowerLimit].Rows.Add((message.Data[1] << FIRST_BYTE_SHIFT) + message.Data[0]);
-        // The dim level is taken from byte 5 of the read, the last of the 6 bytes.
-        FeatureData[FeatureSet.SrBridgeLoadSpecification.MinimumLampDetectionDimLevel].Rows.Add(message.Data[5]);
+        // The dim level is taken from byte 2 of the read, right after the power limit.
+        FeatureData[FeatureSet.SrBridgeLoadSpecification.MinimumLampDetectionDimLevel].Rows.Add(message.Data[2]);
     }
 }
