@@ -52,12 +52,10 @@ internal class SpecificationDataHandler : FeatureDataHandlerBase, IFileDataHandl
     public FeatureData GetFeatureData(bool allowSaving)
     {
         FeatureData featureData = new FeatureData(FeatureId, Model.FeatureIdExtension, Model.FeatureVersion);
-        bool enabled = Model.IsValid;
-        if (enabled == false)
+        if (Model.IsValid == false)
         {
             string error = String.Format(FeatureGenericStrings.DataHandler_Error_FeatureDataIsInvalid, FeatureId);
-            string special = null;
-            InvokeErrorMessage(error, special);
+            InvokeErrorMessage(error, null);
             return featureData;
         }
 
@@ -115,7 +113,7 @@ internal class SpecificationDataHandler : FeatureDataHandlerBase, IFileDataHandl
     {
         if (featureName == FeatureSet.SrBridgeLoadSpecification.Values)
         {
-            System.Data.DataTable dataTable = Script.GetData(FeatureSet.SrBridgeLoadSpecification.PowerLimit);
+            DataTable dataTable = Script.GetData(FeatureSet.SrBridgeLoadSpecification.PowerLimit);
             // Rows[0] assumes the read produced a row; the tables are emptied before each read.
             ViewModelTemp.PowerLimit.Value = dataTable.Rows[0].Field<int>(FeatureSet.SrBridgeLoadSpecification.PowerLimit);
             dataTable = Script.GetData(FeatureSet.SrBridgeLoadSpecification.MinimumLampDetectionDimLevel);
@@ -132,15 +130,14 @@ internal class SpecificationDataHandler : FeatureDataHandlerBase, IFileDataHandl
 
     public override void WriteConfiguration()
     {
-        byte num;
         LoadSpecificationScript script = (LoadSpecificationScript)Script;
         // Splits the power limit into low byte then high byte, the order SetData reassembles;
         // 20000 gives 0x20, 0x4E.
-        num = (byte)(Model.PowerLimit.Value & 0xFF);
-        byte num1 = (byte)((Model.PowerLimit.Value >> FIRST_BYTE_SHIFT) & 0xFF);
+        byte lowByte = (byte)(Model.PowerLimit.Value & 0xFF);
+        byte highByte = (byte)((Model.PowerLimit.Value >> FIRST_BYTE_SHIFT) & 0xFF);
         // Only the low 16 bits of the power limit are sent; the Max of 20000 keeps valid values
         // within them.
-        byte[] data = new byte[] { num, num1, Model.MinimumLampDetectionDimLevel.Value };
+        byte[] data = new byte[] { lowByte, highByte, Model.MinimumLampDetectionDimLevel.Value };
         ExecuteReadWriteFunction(
             () => script.WriteSpecification(data, WriteNode), FeatureSet.SrBridgeLoadSpecification.Values);
     }
