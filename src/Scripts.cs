@@ -51,7 +51,6 @@ internal abstract class SpecificationScriptBase : FeatureScript
 
 internal class LoadSpecificationScript : SpecificationScriptBase
 {
-    // constant field 
     private const ushort FEATURE_MB = 40192;
     /// <summary>
     /// Offset into the memory bank at which the read begins.
